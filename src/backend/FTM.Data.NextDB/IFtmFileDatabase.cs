@@ -1,0 +1,4 @@
+namespace FTM.Data.NextDB {
+	public interface IFtmFileDatabase {
+	}
+}
