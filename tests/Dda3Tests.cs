@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Text;
 using FTM.Data.DB.DDA3;
 using FTM.Data.DB.DDA3.VistaDBReader;
 using VistaDB.Diagnostic;
@@ -16,11 +14,15 @@ public class Dda3Tests {
 		return path;
 	}
 
+	static string Edited(string from, string to) {
+		var path = Copy();
+		File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+		return path;
+	}
+
 	// a DDA3 file whose password is none of the known ones
 	static string Locked() {
-		var path = Copy();
-		File.WriteAllBytes(path, File.ReadAllBytes(path).Take(18).Concat(Encoding.UTF8.GetBytes("other\n")).ToArray());
-		return path;
+		return Edited("ftmdda3", "other");
 	}
 
 	[Fact]
@@ -40,6 +42,10 @@ public class Dda3Tests {
 		descriptor = factory.GetFileDescriptor(Locked());
 		Assert.Equal(-1, descriptor.Version);
 		Assert.Equal(-1, descriptor.Revision);
+		Assert.Equal(16, factory.GetFileDescriptor(Edited("Revision\t3", "Revision\t16")).Revision);
+		var path = Edited("FileRevision", "Other");
+		Assert.Equal(-1, factory.GetFileDescriptor(path).Version);
+		new VistaDB30Reader(path).OpenDatabase();
 		Assert.Equal(Guid.Empty, factory.GetProjectID(Copy()));
 	}
 
@@ -58,6 +64,7 @@ public class Dda3Tests {
 	public void ReaderRefusesUnknownPasswordAndNullDatabase() {
 		Assert.Throws<VistaDBException>(() => new VistaDB30Reader(Locked()).OpenDatabase());
 		Assert.Throws<ArgumentNullException>(() => new VistaDB30Reader((VistaDB.DDA.IVistaDBDatabase)null));
+		Assert.Throws<ArgumentException>(() => new VistaDB30TableReader(null, "Person"));
 	}
 
 	[Fact]

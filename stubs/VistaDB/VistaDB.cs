@@ -2,6 +2,7 @@
 // Its file format is its own: the 18 bytes of the DDA3 signature, the password on the first line,
 // then each table as a line "#Name<TAB>Column<TAB>..." followed by its rows, cells split by tabs.
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -60,6 +61,7 @@ namespace VistaDB.DDA {
 
 	class Database : IVistaDBDDA, IVistaDBDatabase {
 		static readonly byte[] signature = { 0x24, 0, 0, 0, 5, 0, 0, 0, 0, 8, 0, 0, 0, 0, 0, 0, 1, 0 };
+		static readonly HashSet<string> openFiles = new HashSet<string>();
 		readonly DataSet tables = new DataSet();
 		string fileName;
 		string password;
@@ -88,12 +90,16 @@ namespace VistaDB.DDA {
 					table.Rows.Add(cells);
 				}
 			}
+			if(!openFiles.Add(Path.GetFullPath(fileName))) {
+				throw new VistaDBException(fileName + " is already open");
+			}
 			this.fileName = fileName;
 			this.password = password;
 			return this;
 		}
 
 		public void Close() {
+			openFiles.Remove(Path.GetFullPath(fileName));
 			IsClosed = true;
 		}
 
@@ -102,7 +108,7 @@ namespace VistaDB.DDA {
 			if(table == null) {
 				throw new VistaDBException("Table " + name + " does not exist");
 			}
-			return new Table(this, table);
+			return new Table(this, table, readOnly);
 		}
 
 		public void Save() {
@@ -120,11 +126,13 @@ namespace VistaDB.DDA {
 	class Table : IVistaDBTable {
 		readonly Database database;
 		readonly DataView view;
+		readonly bool readOnly;
 		DataRow inserted;
 		int position;
 
-		public Table(Database database, DataTable table) {
+		public Table(Database database, DataTable table, bool readOnly) {
 			this.database = database;
+			this.readOnly = readOnly;
 			view = new DataView(table);
 		}
 
@@ -155,8 +163,8 @@ namespace VistaDB.DDA {
 		}
 
 		public void Insert() {
-			if(IsClosed) {
-				throw new VistaDBException("Table " + view.Table.TableName + " is closed");
+			if(IsClosed || readOnly) {
+				throw new VistaDBException("Table " + view.Table.TableName + " is closed or read-only");
 			}
 			inserted = view.Table.NewRow();
 		}

@@ -47,9 +47,12 @@ namespace FTM.Data.DB.DDA3 {
 				vista.OpenDatabase();
 				var version = -1;
 				var revision = -1;
-				GetFileVersion(vista.DB, out version, out revision);
-
-				vista.CloseDatabase();
+				try {
+					GetFileVersion(vista.DB, out version, out revision);
+				}
+				finally {
+					vista.CloseDatabase();
+				}
 				return new FileDescriptor(version, revision, 1);
 			}
 			catch {
@@ -94,7 +97,7 @@ namespace FTM.Data.DB.DDA3 {
 
 			var rev = tbl.Get(2).ToString();
 
-			if(!rev.Equals(str) && !Int32.TryParse(rev, out revision)) {
+			if(!Int32.TryParse(rev, out revision)) {
 				revision = -1;
             }
 

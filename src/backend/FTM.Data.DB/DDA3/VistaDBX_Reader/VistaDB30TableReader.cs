@@ -30,7 +30,7 @@ namespace FTM.Data.DB.DDA3.VistaDBReader
                 dbase = db;
                 dbName = tblName;
 
-                dbTable = db.OpenTable(tblName, true, true);
+                dbTable = db.OpenTable(tblName, true, false);
 
                 dbTable.First();
 
@@ -42,6 +42,10 @@ namespace FTM.Data.DB.DDA3.VistaDBReader
             catch (VistaDBException)
             {
                 throw;                
+            }
+            catch (ArgumentException)
+            {
+                throw;
             }
 
             catch {
