@@ -42,8 +42,7 @@ namespace FTM.Data.DB.DDA3.VistaDBReader {
 				catch(VistaDBException x) {
 					if(another_trial <= 1)
 						throw;
-					var pwd_incorrect = x.Message.Contains("Invalid password");
-					if (!pwd_incorrect)
+					if (!x.Message.Contains("Invalid password"))
 						throw;
 					continue;
 				}

@@ -70,8 +70,7 @@ namespace FTM.Data.DB.DDA3.VistaDBReader
             }
             dbTable.Insert();
 
-            var len = values.Length;
-            for (var i = 0; i != len; i++)
+            for (var i = 0; i != values.Length; i++)
                 dbTable.Put(i, values[i] == System.DBNull.Value ? null : values[i]);
 
             dbTable.Post();
