@@ -11,7 +11,7 @@ namespace FTM.Data.DB.DDA3.VistaDBReader
 
         private IVistaDBTable dbTable;
 
-        private string dbName;
+        private string tableName;
 
         public VistaDB30TableReader(IVistaDBDatabase db, string tblName)
         {
@@ -28,7 +28,7 @@ namespace FTM.Data.DB.DDA3.VistaDBReader
                 }
 
                 dbase = db;
-                dbName = tblName;
+                tableName = tblName;
 
                 dbTable = db.OpenTable(tblName, true, false);
 
@@ -65,7 +65,7 @@ namespace FTM.Data.DB.DDA3.VistaDBReader
         {
             if (dbTable.IsClosed)
             {
-                dbTable = dbase.OpenTable(dbName, true, false);
+                dbTable = dbase.OpenTable(tableName, true, false);
                 dbTable.First();
             }
             dbTable.Insert();
