@@ -37,7 +37,7 @@ namespace FTM.Data.DB.DDA3.VistaDBReader {
 			while(true) {
 				try {
 					var db = VistaDBEngine.Connections.OpenDDA();
-					dataBase = db.OpenDatabase(nameDB, VistaDBDatabaseOpenMode.ExclusiveReadWrite, NextDbUtil.GetB(--another_trial));
+					dataBase = db.OpenDatabase(nameDB, VistaDBDatabaseOpenMode.ExclusiveReadWrite, NextDbUtil.GetPassword(--another_trial));
 				}
 				catch(VistaDBException x) {
 					if(another_trial <= 1)
